@@ -18,8 +18,9 @@ public class UIControl : MonoBehaviour {
 		SettingsObj.name = "SettingsContainer";
 		DontDestroyOnLoad(SettingsObj);
 		SettingsObj.AddComponent<Settings>().enabled = false;
-		// Passes the current voxel data along so the reloaded scene keeps this map.
+		// Passes the current voxel data and the match's ammo along so the reloaded scene keeps them.
 		SettingsObj.GetComponent<Settings>().map = GameObject.Find("GameControl").GetComponent<BlockManager>().blocks.data;
+		SettingsObj.GetComponent<Settings>().artillery = GetComponent<PlayerManager>().artillery;
 		Application.LoadLevel(Application.loadedLevelName);
 	}
 
@@ -33,8 +34,8 @@ public class UIControl : MonoBehaviour {
 				a = true;
 			}
 		}
-		// Pausing is ignored once the win screen exists.
-		if (a && !GameObject.Find("Canvas/Win")) {
+		// Pausing is ignored once the win screen shows.
+		if (a && !GameObject.Find("Canvas/Win").activeSelf) {
 			if (!paused) {
 				onPause();
 			}
@@ -51,6 +52,8 @@ public class UIControl : MonoBehaviour {
 			return;
 		}
 		paused = true;
+		// Cleared so a pause with no spell armed arms none on resume.
+		onScript = string.Empty;
 		activePlayer.choosing = false;
 		for (int i = 1; i <= GameObject.Find ("Canvas/GameUI/Wheel").transform.childCount; i++) {
 			Destroy (GameObject.Find ("Canvas/GameUI/Wheel/" + i.ToString()));
