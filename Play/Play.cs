@@ -14,6 +14,7 @@ public static class Play {
 	static readonly string[] infos = { "Bomb: blows a crater where it lies after 4 s", "Platform", "Heal", "AirStrike: 5 missiles fall around the mark",
 		"Jetpack", "Mine", "Fireball" };
 	public static readonly QuantizedColor ground = new QuantizedColor(80, 160, 60, 255);
+
 	public static void Main(string[] args) {
 		start(args);
 		for (string line; (line = Console.ReadLine()) != null;) {

@@ -16,9 +16,9 @@ public class PlayerControl : MonoBehaviour {
 	[HideInInspector]
 	public bool firstSpin = true;
 	/// <summary>
-	/// This player's ammo, a copy of PlayerManager's template.
+	/// This player's ammo, a copy of PlayerManager's template made in Start; empty before.
 	/// </summary>
-	public Dictionary<string, int> artillery;
+	public Dictionary<string, int> artillery = new Dictionary<string, int>();
 	private PlayerManager manager;
 	// Indices, in artillery order, of the spells on the wheel, and the one the wheel is on.
 	private List<int> items = new List<int>();
