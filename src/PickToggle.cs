@@ -14,10 +14,10 @@ public class PickToggle : MonoBehaviour {
 	private void Update() {
 		//Once the spell is no longer active, restore the marked voxel and remove itself
 		if (!spell || !spell.enabled) {
-			// Inverting the marked voxel once more restores its colour; with nothing marked it
-			// flips voxel 0,0,0.
+			// Inverting the marked voxel once more restores its colour; zero means nothing is marked.
 			Cubiquity.QuantizedColor c = GameObject.Find("GameControl").GetComponent<BlockManager>().blocks.data.GetVoxel((int)lastPos.x, (int)lastPos.y, (int)lastPos.z);
-			GameObject.Find("GameControl").GetComponent<BlockManager>().blocks.data.SetVoxel((int)lastPos.x, (int)lastPos.y, (int)lastPos.z, new Cubiquity.QuantizedColor((byte)(255 - c.red), (byte)(255 - c.green), (byte)(255 - c.blue), 255));
+			if (lastPos != Vector3.zero)
+				GameObject.Find("GameControl").GetComponent<BlockManager>().blocks.data.SetVoxel((int)lastPos.x, (int)lastPos.y, (int)lastPos.z, new Cubiquity.QuantizedColor((byte)(255 - c.red), (byte)(255 - c.green), (byte)(255 - c.blue), 255));
 			Destroy(gameObject);
 		}
 	}

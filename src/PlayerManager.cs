@@ -193,7 +193,7 @@ public class PlayerManager : MonoBehaviour {
 		//Player killed, check if bodies are finished forces
 		if (deathWait >= 1) {
 			bool velocity = true;
-			for (int i = 1; i <= GameObject.Find("Players").transform.childCount; i++) {
+			for (int i = 1; i <= players; i++) {
 				GameObject line = GameObject.Find ("Players/" + i.ToString ());
 				if (line && line.GetComponent<Rigidbody> ().velocity != Vector3.zero) {
 					velocity = false;
@@ -223,9 +223,9 @@ public class PlayerManager : MonoBehaviour {
 				// recorded.
 				if ((player.GetComponent(pair.Key +"Spell") as MonoBehaviour).enabled) {key = pair.Key; val = pair.Value; (player.GetComponent(pair.Key +"Spell") as MonoBehaviour).enabled = false;}
 			}
-			// If no spell was enabled, key stays empty and this adds an empty-named entry instead
-			// of charging one.
-			artillery [key] = val - 1;
+			// If no spell was enabled, key stays empty and nothing is charged.
+			if (key != string.Empty)
+				artillery [key] = val - 1;
 		}
 		deathWait += Time.deltaTime;
 	}

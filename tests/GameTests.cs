@@ -176,6 +176,8 @@ public class GameTests {
 		Assert.Same(other, caster);
 		Assert.Equal(0, caster.GetComponent<PlayerControl>().artillery["AirStrike"]);
 		Assert.Equal(1, current.GetComponent<PlayerControl>().artillery["AirStrike"]);
+		// The spell's end leaves voxel 0,0,0, which was never marked, as it was.
+		Assert.Equal(Play.ground, GameObject.Find("Map").GetComponent<Cubiquity.ColoredCubesVolume>().data.GetVoxel(0, 0, 0));
 	}
 
 	[Fact]
