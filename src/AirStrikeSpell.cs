@@ -34,7 +34,7 @@ public class AirStrikeSpell : MonoBehaviour {
 			//Instantiate missiles
 			for (int i = 0; i < 5; i++) {
 				// Missiles spread 4 units either way and start 5 to 10 above the map top.
-				GameObject g = Instantiate(missile, new Vector3(t.lastPos.x + UnityEngine.Random.Range(-4f, 4f), blocks.dim.y + UnityEngine.Random.Range(5f, 10f), t.lastPos.z + UnityEngine.Random.Range(-4f, 4f)), Quaternion.identity) as GameObject;
+				GameObject g = Instantiate(missile, new Vector3(t.lastPos.x + Random.Range(-4f, 4f), blocks.dim.y + Random.Range(5f, 10f), t.lastPos.z + Random.Range(-4f, 4f)), Quaternion.identity);
 				// Names Missile0 to Missile4 are what the wait loop below looks for.
 				g.name = "Missile" + i;
 			}
@@ -88,7 +88,7 @@ public class MissileControl : MonoBehaviour {
 	private void Update() {
 		//Missile no longer falling and inside map area: crater and destroy; below the map: destroy
 		if (GetComponent<Rigidbody>().velocity.y >= 0 && transform.position.y < blocks.dim.y) {
-			bombspell.crater(4, gameObject.transform.position);
+			bombspell.crater(4, transform.position);
 			Destroy(gameObject);
 		}
 		else if (transform.position.y < 0) {

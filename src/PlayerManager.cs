@@ -95,7 +95,7 @@ public class PlayerManager : MonoBehaviour {
 			Cubiquity.PickVoxelResult blockPicked;
 			if (Cubiquity.Picking.PickFirstSolidVoxel(blocks.blocks, ray, (3 * blocks.dim.y), out blockPicked)) {
 				Vector3 newPos = new Vector3(blockPicked.volumeSpacePos.x, blockPicked.volumeSpacePos.y + 10, blockPicked.volumeSpacePos.z);
-				p = Instantiate(player, newPos, Quaternion.identity) as GameObject;
+				p = Instantiate(player, newPos, Quaternion.identity);
 			}
 			else {
 				// No ground under the ring point, so random columns are tried until one hits solid
@@ -104,7 +104,7 @@ public class PlayerManager : MonoBehaviour {
 					ray = new Ray(new Vector3(Random.value * blocks.dim.x, 2 * blocks.dim.y, Random.value * blocks.dim.z), Vector3.down);
 					if (Cubiquity.Picking.PickFirstSolidVoxel(blocks.blocks, ray, (3 * blocks.dim.y), out blockPicked)) {
 						Vector3 newPos = new Vector3(blockPicked.volumeSpacePos.x, blockPicked.volumeSpacePos.y + 5, blockPicked.volumeSpacePos.z);
-						p = Instantiate(player, newPos, Quaternion.identity) as GameObject;
+						p = Instantiate(player, newPos, Quaternion.identity);
 					}
 				}
 			}

@@ -65,8 +65,7 @@ public class UIControl : MonoBehaviour {
 		Cursor.visible = true;
 		Cursor.lockState = CursorLockMode.None;
 		activePlayer.gameObject.GetComponent<FPControl>().enabled = false;
-		Dictionary<string, int> artillery = activePlayer.artillery;
-		foreach (KeyValuePair<string, int> pair in artillery)
+		foreach (KeyValuePair<string, int> pair in activePlayer.artillery)
 		{
 			if ((activePlayer.gameObject.GetComponent(pair.Key +"Spell") as MonoBehaviour).enabled) {
 				// Remembers the enabled spell so onUnpause can turn back on exactly that one.
