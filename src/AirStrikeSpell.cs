@@ -8,7 +8,7 @@ public class AirStrikeSpell : MonoBehaviour {
 	private bool fired;
 	private BlockManager blocks;
 	private actions controls;
-	private PickToggle t;
+	private PickToggle toggle;
 	public GameObject missile;
 
 	private void Start() {
@@ -23,22 +23,22 @@ public class AirStrikeSpell : MonoBehaviour {
 			GameObject g = new GameObject();
 			g.name = "toggler";
 			g.AddComponent<PickToggle>();
-			t = g.GetComponent<PickToggle>();
+			toggle = g.GetComponent<PickToggle>();
 		}
 		// Zero lastPos means nothing is marked, so casting needs a marked target.
-		if (!fired && controls.Cast.WasPressed && t.lastPos != Vector3.zero) {
+		if (!fired && controls.Cast.WasPressed && toggle.lastPos != Vector3.zero) {
 			//Restore map to original color
-			Cubiquity.QuantizedColor c = blocks.blocks.data.GetVoxel((int)t.lastPos.x, (int)t.lastPos.y, (int)t.lastPos.z);
+			Cubiquity.QuantizedColor c = blocks.blocks.data.GetVoxel((int)toggle.lastPos.x, (int)toggle.lastPos.y, (int)toggle.lastPos.z);
 			// Inverting again restores the original colour, since 255 minus (255 minus v) is v.
-			blocks.blocks.data.SetVoxel((int)t.lastPos.x, (int)t.lastPos.y, (int)t.lastPos.z, new Cubiquity.QuantizedColor((byte)(255 - c.red), (byte)(255 - c.green), (byte)(255 - c.blue), 255));
+			blocks.blocks.data.SetVoxel((int)toggle.lastPos.x, (int)toggle.lastPos.y, (int)toggle.lastPos.z, new Cubiquity.QuantizedColor((byte)(255 - c.red), (byte)(255 - c.green), (byte)(255 - c.blue), 255));
 			//Instantiate missiles
 			for (int i = 0; i < 5; i++) {
 				// Missiles spread 4 units either way and start 5 to 10 above the map top.
-				GameObject g = Instantiate(missile, new Vector3(t.lastPos.x + Random.Range(-4f, 4f), blocks.dim.y + Random.Range(5f, 10f), t.lastPos.z + Random.Range(-4f, 4f)), Quaternion.identity);
+				GameObject g = Instantiate(missile, new Vector3(toggle.lastPos.x + Random.Range(-4f, 4f), blocks.dim.y + Random.Range(5f, 10f), toggle.lastPos.z + Random.Range(-4f, 4f)), Quaternion.identity);
 				// Names Missile0 to Missile4 are what the wait loop below looks for.
 				g.name = "Missile" + i;
 			}
-			t.lastPos = Vector3.zero;
+			toggle.lastPos = Vector3.zero;
 			fired = true;
 			GameObject.Find("GameControl").GetComponent<PlayerManager>().tooLate = true;
 		}
@@ -47,14 +47,14 @@ public class AirStrikeSpell : MonoBehaviour {
 			Cubiquity.PickVoxelResult blockPicked;
 			Ray ray = new Ray(transform.position + 1.5f * Vector3.up, GameObject.Find("Players/" + name + "/FirstPersonCharacter").transform.TransformDirection( Vector3.forward));
 			//If shot is not null and it's a different position than last time, change color
-			if (Cubiquity.Picking.PickFirstSolidVoxel(blocks.blocks, ray, 1e3f, out blockPicked) && t.lastPos != new Vector3(blockPicked.volumeSpacePos.x, blockPicked.volumeSpacePos.y, blockPicked.volumeSpacePos.z)) {
-				Cubiquity.QuantizedColor c = blocks.blocks.data.GetVoxel((int)t.lastPos.x, (int)t.lastPos.y, (int)t.lastPos.z);
-				if (t.lastPos != Vector3.zero) {
-					blocks.blocks.data.SetVoxel((int)t.lastPos.x, (int)t.lastPos.y, (int)t.lastPos.z, new Cubiquity.QuantizedColor((byte)(255 - c.red), (byte)(255 - c.green), (byte)(255 - c.blue), 255));
+			if (Cubiquity.Picking.PickFirstSolidVoxel(blocks.blocks, ray, 1e3f, out blockPicked) && toggle.lastPos != new Vector3(blockPicked.volumeSpacePos.x, blockPicked.volumeSpacePos.y, blockPicked.volumeSpacePos.z)) {
+				Cubiquity.QuantizedColor c = blocks.blocks.data.GetVoxel((int)toggle.lastPos.x, (int)toggle.lastPos.y, (int)toggle.lastPos.z);
+				if (toggle.lastPos != Vector3.zero) {
+					blocks.blocks.data.SetVoxel((int)toggle.lastPos.x, (int)toggle.lastPos.y, (int)toggle.lastPos.z, new Cubiquity.QuantizedColor((byte)(255 - c.red), (byte)(255 - c.green), (byte)(255 - c.blue), 255));
 				}
-				t.lastPos = new Vector3(blockPicked.volumeSpacePos.x, blockPicked.volumeSpacePos.y, blockPicked.volumeSpacePos.z);
-				c = blocks.blocks.data.GetVoxel((int)t.lastPos.x, (int)t.lastPos.y, (int)t.lastPos.z);
-				blocks.blocks.data.SetVoxel((int)t.lastPos.x, (int)t.lastPos.y, (int)t.lastPos.z, new Cubiquity.QuantizedColor((byte)(255 - c.red), (byte)(255 - c.green), (byte)(255 - c.blue), 255));
+				toggle.lastPos = new Vector3(blockPicked.volumeSpacePos.x, blockPicked.volumeSpacePos.y, blockPicked.volumeSpacePos.z);
+				c = blocks.blocks.data.GetVoxel((int)toggle.lastPos.x, (int)toggle.lastPos.y, (int)toggle.lastPos.z);
+				blocks.blocks.data.SetVoxel((int)toggle.lastPos.x, (int)toggle.lastPos.y, (int)toggle.lastPos.z, new Cubiquity.QuantizedColor((byte)(255 - c.red), (byte)(255 - c.green), (byte)(255 - c.blue), 255));
 			}
 		}
 		//Wait for missiles to impact arena

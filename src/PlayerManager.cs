@@ -80,18 +80,18 @@ public class PlayerManager : MonoBehaviour {
 		List<Color> uniqueColors = new List<Color>();
 		countdown = turnSeconds;
 		// Random starting angle, so the spawn ring is rotated differently every match.
-		float tempStart = Random.value * 360;
+		float startAngle = Random.value * 360;
 
 		//Create players and initialize them
 		for (int i = 1; i <= players; i++) {
 			GameObject p = null;
 			// Radius is based on the shorter horizontal side, so the ring at one third of it stays
 			// inside the map.
-			float spawner = ((blocks.dim.x > blocks.dim.z) ? blocks.dim.z : blocks.dim.x);
+			float shortSide = ((blocks.dim.x > blocks.dim.z) ? blocks.dim.z : blocks.dim.x);
 			// Players sit evenly on a ring around the centre, casting down from twice the height.
 			// For 4 players on a 90-wide side: radius 30, 90 degrees apart. Integer division
 			// truncates the angle step when 360 is not a multiple of the player count.
-			Ray ray = new Ray(new Vector3(blocks.dim.x/2 + spawner/3 * Mathf.Cos(Mathf.Deg2Rad * (i*360/players + tempStart)), 2 * blocks.dim.y, blocks.dim.z/2 + spawner/3 * Mathf.Sin(Mathf.Deg2Rad * (i*360/players + tempStart))), Vector3.down);
+			Ray ray = new Ray(new Vector3(blocks.dim.x/2 + shortSide/3 * Mathf.Cos(Mathf.Deg2Rad * (i*360/players + startAngle)), 2 * blocks.dim.y, blocks.dim.z/2 + shortSide/3 * Mathf.Sin(Mathf.Deg2Rad * (i*360/players + startAngle))), Vector3.down);
 			Cubiquity.PickVoxelResult blockPicked;
 			if (Cubiquity.Picking.PickFirstSolidVoxel(blocks.blocks, ray, (3 * blocks.dim.y), out blockPicked)) {
 				Vector3 newPos = new Vector3(blockPicked.volumeSpacePos.x, blockPicked.volumeSpacePos.y + 10, blockPicked.volumeSpacePos.z);
@@ -117,18 +117,18 @@ public class PlayerManager : MonoBehaviour {
 			p.GetComponent<PlayerControl>().playerNum = i;
 
 			Color newColor = Color.white;
-			bool inRow;
+			bool taken;
 			// Each channel is 0 or 1, giving 8 colours, so more than 8 players can never find a
 			// unique one and this loop would not end.
 			do {
-				inRow = false;
+				taken = false;
 				newColor = new Color(Random.Range(0, 2), Random.Range(0, 2), Random.Range(0, 2), 1);
 				foreach (Color c in uniqueColors) {
 					if (newColor == c) {
-						inRow = true;
+						taken = true;
 					}
 				}
-			} while (inRow);
+			} while (taken);
 			uniqueColors.Add(newColor);
 			p.transform.GetChild(1).transform.GetChild(0).GetComponent<Renderer>().material.color = newColor;
 			//Initialize HUD
@@ -192,14 +192,14 @@ public class PlayerManager : MonoBehaviour {
 		}
 		//Player killed, check if bodies are finished forces
 		if (deathWait >= 1) {
-			bool velocity = true;
+			bool settled = true;
 			for (int i = 1; i <= players; i++) {
-				GameObject line = GameObject.Find ("Players/" + i.ToString ());
-				if (line && line.GetComponent<Rigidbody> ().velocity != Vector3.zero) {
-					velocity = false;
+				GameObject body = GameObject.Find ("Players/" + i.ToString ());
+				if (body && body.GetComponent<Rigidbody> ().velocity != Vector3.zero) {
+					settled = false;
 				}
 			}
-			if (velocity) {
+			if (settled) {
 				nextTurn ();
 				deathWait = 0;
 				finish = false;

@@ -27,15 +27,15 @@ public class UIControl : MonoBehaviour {
 	private void Update() {
 		if (GameObject.Find("Players/" + GetComponent<PlayerManager>().turn.ToString()))
 			activePlayer = GameObject.Find("Players/" + GetComponent<PlayerManager>().turn.ToString()).GetComponent<PlayerControl>();
-		bool a = false;
+		bool pausePressed = false;
 		//Check any player's pause key, and then pause game if it's allowed
 		foreach (GameObject player in GameObject.Find("GameControl").GetComponent<PlayerManager>().playerList) {
 			if (player.GetComponent<PlayerControl>().controls.Pause.WasPressed) {
-				a = true;
+				pausePressed = true;
 			}
 		}
 		// Pausing is ignored once the win screen shows.
-		if (a && !GameObject.Find("Canvas/Win").activeSelf) {
+		if (pausePressed && !GameObject.Find("Canvas/Win").activeSelf) {
 			if (!paused) {
 				onPause();
 			}
